@@ -1,12 +1,9 @@
-using fenrarel.Services;
 using fenrarel.View.Pages;
 using fenrarel.ViewModel;
 using Plugin.Connectivity.Abstractions;
 using Plugin.Connectivity;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using fenrarel.ViewModel.POSTS;
-using fenrarel.View.POSTS.SPOTLIGHT;
 
 namespace fenrarel
 {

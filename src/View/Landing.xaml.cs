@@ -34,7 +34,7 @@ namespace fenrarel.View
 
             // These settings take effect only on Android; bottom placement puts the tab bar under
             // the content there.
-            this.On<Android>().SetToolbarPlacement(ToolbarPlacement.Bottom).SetIsSwipePagingEnabled(true).EnableSmoothScroll(true);
+            this.On<Android>().SetToolbarPlacement(ToolbarPlacement.Bottom).SetIsSwipePagingEnabled(true).EnableSmoothScroll();
 
             // Home is kept in a field while the other tabs are not, and the optional payload is
             // handed only to Home.

@@ -145,7 +145,7 @@ namespace fenrarel.View
         private async void Button_Clicked(object sender, EventArgs e)
         {
            
-              await  Navigation.PushAsync(new RecipeDetailsPage(viewModel.Item));
+              await  Navigation.PushAsync(new RecipeDetailsPage(viewModel.Item, _favObj));
         }
     }
 }

@@ -14,7 +14,6 @@ using Newtonsoft.Json.Linq;
 using fenrarel.Models;
 using fenrarel.Interfaces;
 using System.Timers;
-using Applayer;
 
 namespace fenrarel.ViewModel
 {

@@ -1,5 +1,4 @@
 using fenrarel.Models;
-using fenrarel.View.Templates;
 using fenrarel.ViewModel;
 using Newtonsoft.Json;
 using System;
