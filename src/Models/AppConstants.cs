@@ -7,6 +7,12 @@ namespace fenrarel.Models
         public const string APIKey = "YOUR_API_KEY";
         public const string PromotionalPageID = "YOUR_PROMOTIONAL_PAGE_ID";
         public const string BlogID = "YOUR_BLOG_ID";
+
+        /// <summary>
+        /// Hosts of the Blogger API and of the blog's feed; a run points them elsewhere.
+        /// </summary>
+        public static string BloggerApiUrl { get; set; } = "https://www.googleapis.com";
+        public static string BlogFeedUrl { get; set; } = "https://recipes-blog.example";
    
 
         private const string TestInterstitialVideo = "ca-app-pub-3940256099942544/8691691433";

@@ -22,13 +22,13 @@ namespace fenrarel.Service
             {
                 // Without a stored page token the first page is requested, and otherwise the token
                 // is appended.
-                var Url = $"https://www.googleapis.com/blogger/v3/blogs/YOUR_BLOG_ID/posts/?key=YOUR_API_KEY&fetchImages=true";
+                var Url = $"{AppConstants.BloggerApiUrl}/blogger/v3/blogs/YOUR_BLOG_ID/posts/?key=YOUR_API_KEY&fetchImages=true";
                 // The branch is chosen by the shared BloggerAPI token while the appended value is
                 // the parameter, so the two must agree. The shared token must not be null, or
                 // Length throws and the method returns an empty BlogPosts.
                 if (BloggerAPI.nextPageToken.Length > 0)
                 {
-                    Url = $"https://www.googleapis.com/blogger/v3/blogs/YOUR_BLOG_ID/posts/?key=YOUR_API_KEY&fetchImages=true&pageToken=" + nextPageToken;
+                    Url = $"{AppConstants.BloggerApiUrl}/blogger/v3/blogs/YOUR_BLOG_ID/posts/?key=YOUR_API_KEY&fetchImages=true&pageToken=" + nextPageToken;
                 }
                 //Make http call
                 //Http Client declaration
@@ -58,12 +58,12 @@ namespace fenrarel.Service
         {
             // The keyword is escaped so spaces and symbols survive the query string; a null
             // keyword becomes an empty search.
-            var Url = $"https://www.googleapis.com/blogger/v3/blogs/YOUR_BLOG_ID/posts/search?q=" + Uri.EscapeDataString(keyword ?? "") + "&key=YOUR_API_KEY&fetchBodies=true";
+            var Url = $"{AppConstants.BloggerApiUrl}/blogger/v3/blogs/YOUR_BLOG_ID/posts/search?q=" + Uri.EscapeDataString(keyword ?? "") + "&key=YOUR_API_KEY&fetchBodies=true";
             if (null != searchNextPageToken && searchNextPageToken.Length > 0)
             {
                 // A follow-up page uses the plain posts endpoint with the token and drops the
                 // search query.
-                Url = $"https://www.googleapis.com/blogger/v3/blogs/YOUR_BLOG_ID/posts?key=YOUR_API_KEY&fetchBodies=true&pageToken=" + searchNextPageToken;
+                Url = $"{AppConstants.BloggerApiUrl}/blogger/v3/blogs/YOUR_BLOG_ID/posts?key=YOUR_API_KEY&fetchBodies=true&pageToken=" + searchNextPageToken;
             }
 
             //Http Client declaration
@@ -87,7 +87,7 @@ namespace fenrarel.Service
             {
                 // max-results=0 asks the feed for no entries, leaving only the feed metadata such
                 // as its label list.
-                var Url = $"https://recipes-blog.example/feeds/posts/summary?alt=json&max-results=0";
+                var Url = $"{AppConstants.BlogFeedUrl}/feeds/posts/summary?alt=json&max-results=0";
 
                 //Http Client declaration
                 using var client = new HttpClient();
@@ -111,7 +111,7 @@ namespace fenrarel.Service
         {
             // The label is added to the path without escaping, so labels with spaces or slashes
             // change the URL.
-            var Url = $"https://recipes-blog.example/feeds/posts/default/-/" + labelName + "?max-results=500&alt=json";
+            var Url = $"{AppConstants.BlogFeedUrl}/feeds/posts/default/-/" + labelName + "?max-results=500&alt=json";
 
 
             //Http Client declaration
@@ -131,12 +131,12 @@ namespace fenrarel.Service
             try
             {
                 //INIT Empty Object
-                var Url = $"https://www.googleapis.com/blogger/v3/blogs/YOUR_BLOG_ID/posts/?key=YOUR_API_KEY&fetchImages=true";
+                var Url = $"{AppConstants.BloggerApiUrl}/blogger/v3/blogs/YOUR_BLOG_ID/posts/?key=YOUR_API_KEY&fetchImages=true";
                 // Uses the same shared token as GetHomepagePosts, so the two loads move through
                 // the same page sequence.
                 if (BloggerAPI.nextPageToken.Length > 0)
                 {
-                    Url = $"https://www.googleapis.com/blogger/v3/blogs/YOUR_BLOG_ID/posts/?key=YOUR_API_KEY&fetchImages=true&pageToken=" + nextPageToken;
+                    Url = $"{AppConstants.BloggerApiUrl}/blogger/v3/blogs/YOUR_BLOG_ID/posts/?key=YOUR_API_KEY&fetchImages=true&pageToken=" + nextPageToken;
                 }
                 //Make http call
                 //Http Client declaration

@@ -14,7 +14,7 @@ namespace fenrarel.Service
     /// </summary>
     public class BlogPage : IBlogPage<Promotions>
     {
-        const string DatabaseUrl = "https://YOUR_FIREBASE_PROJECT.firebaseio.com/";
+        public static string DatabaseUrl { get; set; } = "https://YOUR_FIREBASE_PROJECT.firebaseio.com/";
         const string ResourceName = "Promotions";
 
         /// <summary>

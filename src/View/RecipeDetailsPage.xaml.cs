@@ -174,7 +174,7 @@ namespace fenrarel.View
 
             try
             {
-                var singlePageUrl = "https://www.googleapis.com/blogger/v3/blogs/YOUR_BLOG_ID/posts/bypath?path=" + payload.url + "&key=YOUR_BLOGGER_API_KEY";
+                var singlePageUrl = AppConstants.BloggerApiUrl + "/blogger/v3/blogs/YOUR_BLOG_ID/posts/bypath?path=" + payload.url + "&key=YOUR_BLOGGER_API_KEY";
 
 
                 var httpClient = new HttpClient();

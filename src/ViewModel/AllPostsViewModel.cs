@@ -274,7 +274,7 @@ namespace fenrarel.ViewModel
                     {
                         if (i.images.Count == 0)
                         {
-                            i.image = new List<Models.Image> { new Models.Image { url = "http://4.bp.blogspot.com/-qOsPDdeIP6Q/XB4_nlYNilI/AAAAAAAAMD4/S3yiJFsYQ9USos0bPsJL4UF7njViwz_nACK4BGAYYCw/s200/img.gif" } };
+                            i.images = new List<Models.Image> { new Models.Image { url = "http://4.bp.blogspot.com/-qOsPDdeIP6Q/XB4_nlYNilI/AAAAAAAAMD4/S3yiJFsYQ9USos0bPsJL4UF7njViwz_nACK4BGAYYCw/s200/img.gif" } };
                         }
                         // Keeps only the text before the first '|' in a title, e.g. "Dosa |
                         // Breakfast" becomes "Dosa ".
@@ -318,7 +318,7 @@ namespace fenrarel.ViewModel
                         {
                             if (i.images.Count == 0)
                             {
-                                i.image = new List<Models.Image> { new Models.Image { url = "http://4.bp.blogspot.com/-qOsPDdeIP6Q/XB4_nlYNilI/AAAAAAAAMD4/S3yiJFsYQ9USos0bPsJL4UF7njViwz_nACK4BGAYYCw/s200/img.gif" } };
+                                i.images = new List<Models.Image> { new Models.Image { url = "http://4.bp.blogspot.com/-qOsPDdeIP6Q/XB4_nlYNilI/AAAAAAAAMD4/S3yiJFsYQ9USos0bPsJL4UF7njViwz_nACK4BGAYYCw/s200/img.gif" } };
                             }
                             i.title = i.title.Trim().Contains("|") ? i.title.Trim().Split('|')[0] : i.title.Trim();
                             i.IsFavourite = fenrarel.Helper.Helper.CheckFavourite(i.url);

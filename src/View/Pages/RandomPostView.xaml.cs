@@ -31,7 +31,7 @@ namespace fenrarel.View.Pages
             {
                 // max-results=0 asks for the feed header without entries, which is enough to read
                 // the label list.
-                string url = "https://brinera.blogspot.com/feeds/posts/summary?alt=json&max-results=0";
+                string url = AppConstants.BlogFeedUrl + "/feeds/posts/summary?alt=json&max-results=0";
                 HttpClient client = new HttpClient();
                 var content = await client.GetStringAsync(url);
                 string result = content;
@@ -53,7 +53,7 @@ namespace fenrarel.View.Pages
             try
             {
                 // Fetches at most 100 post summaries in one request.
-                string url = "https://brinera.blogspot.com/feeds/posts/summary?alt=json&max-results=100";
+                string url = AppConstants.BlogFeedUrl + "/feeds/posts/summary?alt=json&max-results=100";
                 HttpClient client = new HttpClient();
                 var content = await client.GetStringAsync(url);
                 string result = content;

@@ -10,6 +10,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.Xaml;
+using Image = Xamarin.Forms.Image;
 
 namespace fenrarel.View.Pages
 {
@@ -93,7 +94,7 @@ namespace fenrarel.View.Pages
 
                 // Pair2 is assigned only when a second label exists; the right tile gets its text,
                 // image and tap only when TagName is non-empty.
-                if (item.Pair2.TagName != null && item.Pair2.TagName.Length > 0)
+                if (item.Pair2?.TagName != null && item.Pair2.TagName.Length > 0)
                 {
                     Label2.Text = item.Pair2.Tag.ToUpper();
                     Image2 = new Image { Source = AssetsHelper.GetFullyQualifiedImagePath(item.Pair2.ImageName, null), HeightRequest = ImageSize, Aspect = Aspect.AspectFit };
