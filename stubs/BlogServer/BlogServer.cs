@@ -56,6 +56,11 @@ namespace StandInBlog
 
         public BlogData Data => data;
 
+        /// <summary>
+        /// Every request answered, as path and query, in order.
+        /// </summary>
+        public List<string> Requests { get; } = new List<string>();
+
         static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -85,6 +90,8 @@ namespace StandInBlog
         void Answer(HttpListenerContext context)
         {
             var response = context.Response;
+            lock (Requests)
+                Requests.Add(context.Request.Url.PathAndQuery);
             try
             {
                 var reply = Route(context.Request);
