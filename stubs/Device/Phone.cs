@@ -131,6 +131,18 @@ namespace StandInPhone
                 return;
             hooked.Add(element, null);
 
+            // A page with a renderer: alerts and action sheets are sent to the platform at once.
+            if (element is Page shown)
+                shown.IsPlatformEnabled = true;
+            // As the platform's carousel does, the current item follows the position.
+            if (element is CarouselView carousel)
+            {
+                void follow() => carousel.CurrentItem = carousel.ItemsSource?.Cast<object>().ElementAtOrDefault(carousel.Position);
+                carousel.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(carousel.Position)) follow(); };
+                if (carousel.ItemsSource is INotifyCollectionChanged slides)
+                    slides.CollectionChanged += (s, e) => follow();
+            }
+
             switch (element)
             {
                 case MultiPage<Page> tabs:

@@ -79,7 +79,7 @@ namespace StandInPhone
 
         public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStore(storeFolder);
 
-        public void OpenUriAction(Uri uri) => Console.WriteLine("open " + uri);
+        public void OpenUriAction(Uri uri) => Console.WriteLine("open " + uri.OriginalString);
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {

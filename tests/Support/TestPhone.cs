@@ -55,8 +55,6 @@ namespace fenrarel.Tests
                 Helper.Helper.MyFavourites = null;
                 Helper.Helper.MyAppRating = null;
             }
-            Phone.ActionSheetReply = null;
-            Phone.AlertReply = false;
             Phone.Launch(() => new App(ref payload));
             return Phone.Invoke(() => Application.Current.MainPage as Landing);
         }
