@@ -223,13 +223,13 @@ namespace fenrarel.Tests
         }
 
         [Fact]
-        public void SinglePostPageShowsThePostAndNewPageOpensItsRecipe()
+        public async System.Threading.Tasks.Task SinglePostPageShowsThePostAndNewPageOpensItsRecipe()
         {
             var (landing, _, model) = LaunchHome();
             var post = Phone.Invoke(() => model.BlogPostItems[0]);
-            var item = Favourite.LoadSelectedPost2(post.selfLink).Result;
+            var item = await Favourite.LoadSelectedPost2(post.selfLink);
             var page = Phone.Invoke(() => new SinglePostPage(new SinglePostViewModel(item), item.selfLink, false, null));
-            Phone.Invoke(() => ((NavigationPage)landing.Children[0]).PushAsync(page));
+            _ = Phone.Invoke(() => ((NavigationPage)landing.Children[0]).PushAsync(page));
 
             Assert.Equal(item.content, Phone.Invoke(() => ((HtmlWebViewSource)page.FindByName<WebView>("webView").Source).Html));
             Assert.Equal("Vegetable Biryani", Phone.Invoke(() => page.Title));
