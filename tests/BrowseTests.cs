@@ -13,8 +13,6 @@ namespace fenrarel.Tests
 {
     public class BrowseTests
     {
-        const string Placeholder = "http://4.bp.blogspot.com/-qOsPDdeIP6Q/XB4_nlYNilI/AAAAAAAAMD4/S3yiJFsYQ9USos0bPsJL4UF7njViwz_nACK4BGAYYCw/s200/img.gif";
-
         static (SearchRecipe page, SearchRecipesViewModel model) SearchPage(Landing landing) => Phone.Invoke(() =>
         {
             landing.CurrentPage = landing.Children[1];

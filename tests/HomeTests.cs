@@ -14,8 +14,6 @@ namespace fenrarel.Tests
 {
     public class HomeTests
     {
-        const string Placeholder = "http://4.bp.blogspot.com/-qOsPDdeIP6Q/XB4_nlYNilI/AAAAAAAAMD4/S3yiJFsYQ9USos0bPsJL4UF7njViwz_nACK4BGAYYCw/s200/img.gif";
-
         [Fact]
         public void TheFeedFillsTheStripAndTheListWithAdSlotsAndPagesOnScroll()
         {

@@ -21,6 +21,11 @@ namespace fenrarel.Tests
     /// </summary>
     static class TestPhone
     {
+        /// <summary>
+        /// The image the app gives a post that has none.
+        /// </summary>
+        public const string Placeholder = "http://4.bp.blogspot.com/-qOsPDdeIP6Q/XB4_nlYNilI/AAAAAAAAMD4/S3yiJFsYQ9USos0bPsJL4UF7njViwz_nACK4BGAYYCw/s200/img.gif";
+
         public static string DataFolder { get; private set; }
         public static BlogServer Server { get; private set; }
         static readonly StringBuilder output = new StringBuilder();
