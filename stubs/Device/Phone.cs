@@ -181,8 +181,6 @@ namespace StandInPhone
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 Hook(child);
             element.ChildAdded += (s, e) => Hook(e.Element);
-            if (element is Layout layout)
-                layout.LayoutChanged += (s, e) => { foreach (var child in layout.Children) Hook(child); };
         }
 
         static void AskForMore(ItemsView list)
