@@ -108,7 +108,7 @@ namespace StandInPhone
         /// <summary>
         /// The page the user sees: the top modal page, else the app's MainPage.
         /// </summary>
-        public static Page TopPage => Invoke(() => modals.ModalStack.LastOrDefault() ?? Application.Current?.MainPage);
+        public static Page TopPage => Invoke(() => modals.Top);
 
         public static IReadOnlyList<Page> ModalStack => Invoke(() => modals.ModalStack.ToList());
 
@@ -197,7 +197,7 @@ namespace StandInPhone
         public static string Screen() => Invoke(() =>
         {
             var text = new StringBuilder();
-            Describe(modals.ModalStack.LastOrDefault() ?? Application.Current.MainPage, text);
+            Describe(modals.Top, text);
             return text.ToString();
         });
 
@@ -280,13 +280,18 @@ namespace StandInPhone
 
         public IReadOnlyList<Page> NavigationStack => new List<Page>();
 
+        /// <summary>
+        /// The page the user sees: the top modal page, else the app's MainPage.
+        /// </summary>
+        public Page Top => stack.LastOrDefault() ?? Application.Current?.MainPage;
+
         public void Clear() => stack.Clear();
 
         public Task PushModalAsync(Page page) => PushModalAsync(page, true);
 
         public Task PushModalAsync(Page page, bool animated)
         {
-            var under = stack.LastOrDefault() ?? Application.Current.MainPage;
+            var under = Top;
             stack.Add(page);
             page.NavigationProxy.Inner = this;
             under?.SendDisappearing();
@@ -301,7 +306,7 @@ namespace StandInPhone
             var page = stack.Last();
             stack.Remove(page);
             page.SendDisappearing();
-            (stack.LastOrDefault() ?? Application.Current.MainPage)?.SendAppearing();
+            Top?.SendAppearing();
             return Task.FromResult(page);
         }
 
