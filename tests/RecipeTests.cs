@@ -72,6 +72,7 @@ namespace fenrarel.Tests
             Assert.Equal("Masala Chai", Phone.Invoke(() => recipe.Title));
             Assert.True(Phone.Invoke(() => recipe.ShowBackup));
             Assert.False(Phone.Invoke(() => recipe.ShowAssisted));
+            Assert.Equal(chai.content, Phone.Invoke(() => ((HtmlWebViewSource)page.FindByName<WebView>("webView").Source).Html));
         }
 
         [Fact]

@@ -202,6 +202,7 @@ namespace fenrarel.ViewModel
             {
                 ShowBackup = true;
                 ShowAssisted = false;
+                HTMLContent = item.content;
             }
             // Receives the message sent by ExecuteHideStepImagesCommand and clears HasImages on
             // every step.
@@ -245,6 +246,7 @@ namespace fenrarel.ViewModel
             {
                 ShowBackup = true;
                 ShowAssisted = false;
+                HTMLContent = item.Content.HTML;
             }
             MessagingCenter.Instance.Subscribe<string>(this, "OnHideImages2", (iii) =>
             {
