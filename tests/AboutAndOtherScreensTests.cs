@@ -55,7 +55,7 @@ namespace fenrarel.Tests
         }
 
         [Fact]
-        public void AllPostPageLoadsTheFeedWhenBuilt()
+        public void AllPostPageLoadsTheFeedAndATappedPostOpensItsSinglePostPageWhoseNewPageOpensTheRecipe()
         {
             var landing = LaunchHome().landing;
             BloggerAPI.nextPageToken = string.Empty;
@@ -65,6 +65,16 @@ namespace fenrarel.Tests
 
             Wait(() => model.BlogPostItems.Count > 0);
             Assert.Contains("Vegetable Biryani", Phone.Screen());
+
+            var post = Phone.Invoke(() => model.BlogPostItems[0]);
+            Phone.Invoke(() => page.FindByName<ListView>("ItemsListView").SelectedItem = post);
+            var single = Assert.IsType<SinglePostPage>(TopOf(landing, 0));
+            Assert.Equal(post.content, Phone.Invoke(() => ((HtmlWebViewSource)single.FindByName<WebView>("webView").Source).Html));
+            Assert.Equal("Vegetable Biryani", Phone.Invoke(() => single.Title));
+
+            Phone.Invoke(() => All<Button>(single).Single(b => b.Text == "New page").SendClicked());
+            var recipe = Assert.IsType<RecipeDetailsPage>(TopOf(landing, 0));
+            Assert.Equal(3, RecipeTests.Parsed(recipe).Ingredients[0].Ingredients.Count);
         }
 
         [Fact]

@@ -27,7 +27,7 @@ namespace fenrarel.Tests
             return Assert.IsType<RecipeDetailsPage>(Phone.TopPage);
         }
 
-        static RecipeDetailsPageViewModel Parsed(Page page)
+        internal static RecipeDetailsPageViewModel Parsed(Page page)
         {
             var model = Phone.Invoke(() => (RecipeDetailsPageViewModel)page.BindingContext);
             Wait(() => model.IsIngCompleted && model.IsStepsCompleted);
@@ -221,23 +221,6 @@ namespace fenrarel.Tests
             {
                 Phone.AlertReply = false;
             }
-        }
-
-        [Fact]
-        public async System.Threading.Tasks.Task SinglePostPageShowsThePostAndNewPageOpensItsRecipe()
-        {
-            var (landing, _, model) = LaunchHome();
-            var post = Phone.Invoke(() => model.BlogPostItems[0]);
-            var item = await Favourite.LoadSelectedPost2(post.selfLink);
-            var page = Phone.Invoke(() => new SinglePostPage(new SinglePostViewModel(item), item.selfLink, false, null));
-            _ = Phone.Invoke(() => ((NavigationPage)landing.Children[0]).PushAsync(page));
-
-            Assert.Equal(item.content, Phone.Invoke(() => ((HtmlWebViewSource)page.FindByName<WebView>("webView").Source).Html));
-            Assert.Equal("Vegetable Biryani", Phone.Invoke(() => page.Title));
-
-            Phone.Invoke(() => All<Button>(page).Single(b => b.Text == "New page").SendClicked());
-            var recipe = Assert.IsType<RecipeDetailsPage>(TopOf(landing, 0));
-            Assert.Equal(3, Parsed(recipe).Ingredients[0].Ingredients.Count);
         }
     }
 }

@@ -2,6 +2,7 @@ using fenrarel.Helper;
 using fenrarel.Models;
 using fenrarel.ViewModel;
 using System;
+using System.Collections.Generic;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.StyleSheets;
@@ -65,11 +66,12 @@ namespace fenrarel.View
         async void OnItemSelected(object sender, SelectedItemChangedEventArgs args)
         {
             // Deselecting below raises ItemSelected again with null, which this check ignores.
-            var item = args.SelectedItem as items;
-            if (item == null)
+            var post = args.SelectedItem as TransformedPost;
+            if (post == null)
             {
                 return;
             }
+            var item = new items() { title = post.title, content = post.content, IsFavourite = post.IsFavourite, selfLink = post.selfLink, url = post.url, image = new List<Models.Image>() { new Models.Image() { url = post.image } } };
 
             await Navigation.PushAsync(new SinglePostPage(new SinglePostViewModel(item), null, false, null));
 
