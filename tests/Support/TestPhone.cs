@@ -114,10 +114,7 @@ namespace fenrarel.Tests
         {
             if (root is T match)
                 yield return match;
-            var children = ((IElementController)root).LogicalChildren.ToList();
-            if (root is StructuredItemsView list && list.Header is Element header && !children.Contains(header))
-                children.Insert(0, header);
-            foreach (var child in children)
+            foreach (var child in ((IElementController)root).LogicalChildren.ToList())
                 foreach (var found in All<T>(child))
                     yield return found;
         }
