@@ -41,7 +41,8 @@ namespace fenrarel.Tests
             Search(page, model, "dosa");
             var dosa = Assert.Single(Phone.Invoke(() => model.SearchBlogPostItems.ToList()));
             Assert.Equal("Masala Dosa | Crispy South Indian Breakfast", dosa.title);
-            Assert.Equal("https://photos.recipes.example/s400/masala-dosa-batter.jpg", dosa.image[0].url);
+            Assert.Equal("https://photos.recipes.example/img/s400/masala-dosa-batter.jpg", dosa.image[0].url);
+            Assert.Contains("<img style='width:90%;' src=\"https://photos.recipes.example/img/s1600/masala-dosa-batter.jpg\"", dosa.content);
             Assert.Equal("dosa Recipes", Phone.Invoke(() => model.Title));
             Assert.True(Phone.Invoke(() => model.HasResults));
 
@@ -53,6 +54,43 @@ namespace fenrarel.Tests
             Phone.Invoke(() => Tap(page, t => t.CommandParameter == lassi));
             var recipe = Assert.IsType<RecipeDetailsPage>(Phone.TopPage);
             Assert.Equal("Mango Lassi", Phone.Invoke(() => recipe.Title));
+        }
+
+        [Fact]
+        public void MoreResultsPageTheSameSearchAndStopAfterTheLastPage()
+        {
+            var (page, model) = SearchPage(Launch());
+            Search(page, model, "cup");
+            Assert.Equal(10, Phone.Invoke(() => model.SearchBlogPostItems.Count));
+
+            Phone.Invoke(() => MessagingCenter.Send("", "SearchMore"));
+            Wait(() => model.SearchBlogPostItems.Count > 10 && !model.IsBusy);
+            Phone.Invoke(() => MessagingCenter.Send("", "SearchMore"));
+            Wait(() => !model.IsBusy);
+
+            var found = Phone.Invoke(() => model.SearchBlogPostItems.ToList());
+            Assert.Equal(13, found.Count);
+            Assert.Equal(13, found.Select(p => p.title).Distinct().Count());
+            Assert.All(found, p => Assert.Contains("cup", p.content));
+        }
+
+        [Fact]
+        public void AFailedSearchSaysSoInsteadOfNoMatch()
+        {
+            var (page, model) = SearchPage(Launch());
+            var mark = Mark();
+            AppConstants.BloggerApiUrl = Server.Url + "/down";
+            try
+            {
+                Search(page, model, "dosa");
+            }
+            finally
+            {
+                AppConstants.BloggerApiUrl = Server.Url;
+            }
+
+            Assert.Contains("toast Search failed. Please check your internet connection and try again.", PrintedSince(mark));
+            Assert.DoesNotContain(PrintedSince(mark), l => l.StartsWith("toast No matching recipe found"));
         }
 
         [Theory]

@@ -46,7 +46,7 @@ namespace fenrarel.Tests
             Assert.Equal("Ingredients", section.SectionName);
             Assert.Equal(new[] { "2 cups basmati rice", "2 cups mixed vegetables", "2 tbsp biryani masala" }, section.Ingredients.Select(i => i.Text));
             Assert.Equal(new[] { "Step: 1", "Step: 2", "", "Step: 3" }, recipe.Steps.Select(s => s.StepCount));
-            Assert.Equal(new[] { "https://photos.recipes.example/s230/biryani-layers.jpg" }, recipe.Steps[2].StepImageURLs);
+            Assert.Equal(new[] { "https://photos.recipes.example/img/s230/biryani-layers.jpg" }, recipe.Steps[2].StepImageURLs);
             Assert.True(recipe.Steps[2].HasImages);
             Assert.False(recipe.Steps[2].HasSteps);
 
@@ -89,7 +89,7 @@ namespace fenrarel.Tests
 
             Assert.Equal(new[] { "For the jamun", "For the syrup" }, recipe.Ingredients.Select(i => i.SectionName));
             Assert.Equal(new[] { "1 cup sugar", "1 cup water", "4 cardamom pods" }, recipe.Ingredients[1].Ingredients.Select(i => i.Text));
-            Assert.Equal(new[] { "Step: 1", "Step: 2", "Step: 3" }, recipe.Steps.Select(s => s.StepCount));
+            Assert.Equal(new[] { "Step: 1", "", "Step: 2", "Step: 3" }, recipe.Steps.Select(s => s.StepCount));
         }
 
         [Fact]

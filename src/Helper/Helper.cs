@@ -256,7 +256,7 @@ namespace fenrarel.Helper
         }
 
         /// <summary>
-        /// Adds or removes by Url ignoring case, then rewrites the file; always returns true.
+        /// Adds or removes by Url ignoring case, then rewrites the file; false when that failed.
         /// </summary>
         public static bool ToggleFavourite(FavouriteModal favourite, bool addNew)
         {
@@ -282,7 +282,7 @@ namespace fenrarel.Helper
             }
             catch
             {
-                ;
+                return false;
             }
 
 

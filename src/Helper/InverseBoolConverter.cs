@@ -13,12 +13,11 @@ namespace fenrarel.Helper
         }
 
         /// <summary>
-        /// Returns the value unchanged, not inverted, so TwoWay bindings would write back the wrong
-        /// state.
+        /// Inverts back, so TwoWay bindings write the source's own state.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return value;
+            return !(bool)value;
         }
 
         /// <summary>

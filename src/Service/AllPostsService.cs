@@ -61,9 +61,8 @@ namespace fenrarel.Service
             var Url = $"{AppConstants.BloggerApiUrl}/blogger/v3/blogs/YOUR_BLOG_ID/posts/search?q=" + Uri.EscapeDataString(keyword ?? "") + "&key=YOUR_API_KEY&fetchBodies=true";
             if (null != searchNextPageToken && searchNextPageToken.Length > 0)
             {
-                // A follow-up page uses the plain posts endpoint with the token and drops the
-                // search query.
-                Url = $"{AppConstants.BloggerApiUrl}/blogger/v3/blogs/YOUR_BLOG_ID/posts?key=YOUR_API_KEY&fetchBodies=true&pageToken=" + searchNextPageToken;
+                // A follow-up page repeats the search query with the token.
+                Url += "&pageToken=" + searchNextPageToken;
             }
 
             //Http Client declaration

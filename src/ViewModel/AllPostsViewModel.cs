@@ -293,9 +293,9 @@ namespace fenrarel.ViewModel
                         RecentBlogPosts.Add(new TransformedPost
                         {
                             title = i.title.Contains("|") ? i.title.Split('|')[0] : i.title,
-                            content = i.content.Replace("href", "aaa").Replace("img", "img style='width:90%;'"),
-                            image = i.images?[0].url,
-                            url = i.url.Replace("s700", "s1000").Replace("s800", "s1000").Replace("s900", "s1000").Replace("s1000", "s1000").Replace("s1100", "s1000").Replace("s1200", "s1000").Replace("s1300", "s1000").Replace("s1400", "s1000").Replace("s1500", "s1000").Replace("s1600", "s1000").Replace("s1700", "s1000").Replace("s1800", "s1000").Replace("s1900", "s1000"),
+                            content = i.content.Replace("href", "aaa").Replace("<img", "<img style='width:90%;'"),
+                            image = i.images?[0].url.Replace("s700", "s1000").Replace("s800", "s1000").Replace("s900", "s1000").Replace("s1000", "s1000").Replace("s1100", "s1000").Replace("s1200", "s1000").Replace("s1300", "s1000").Replace("s1400", "s1000").Replace("s1500", "s1000").Replace("s1600", "s1000").Replace("s1700", "s1000").Replace("s1800", "s1000").Replace("s1900", "s1000"),
+                            url = i.url,
                             IsFavourite = i.IsFavourite,
                             FavouriteImagePath = i.IsFavourite ? "resource://fenrarel.Assets.General.afavorite.png" : "resource://fenrarel.Assets.General.ifavorite.png",
                             selfLink = i.selfLink,
@@ -325,7 +325,7 @@ namespace fenrarel.ViewModel
                             BlogPostItems.Add(new TransformedPost
                             {
                                 title = i.title.Contains("|") ? i.title.Split('|')[0] : i.title,
-                                content = i.content.Replace("href", "aaa").Replace("img", "img style='width:90%;'"),
+                                content = i.content.Replace("href", "aaa").Replace("<img", "<img style='width:90%;'"),
                                 image = i.images?[0].url.Replace("s700", "s1000").Replace("s800", "s1000").Replace("s900", "s1000").Replace("s1000", "s1000").Replace("s1100", "s1000").Replace("s1200", "s1000").Replace("s1300", "s1000").Replace("s1400", "s1000").Replace("s1500", "s1000").Replace("s1600", "s1000").Replace("s1700", "s1000").Replace("s1800", "s1000").Replace("s1900", "s1000"),
                                 url = i.url,
                                 IsFavourite = i.IsFavourite,

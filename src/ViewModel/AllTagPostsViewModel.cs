@@ -40,9 +40,9 @@ namespace fenrarel.ViewModel
                 return;
 
             IsBusy = true;
-            // A new collection replaces the old one without a property-changed notice, so a view
-            // bound to the earlier instance keeps the earlier collection.
+            // A new collection replaces the old one, with a notice so a bound view follows it.
             AllLabels = new ObservableCollection<Category>();
+            OnPropertyChanged("AllLabels");
             try
             {
                 var results = await RecentPosts.LoadAllPostLabels();

@@ -185,8 +185,7 @@ namespace fenrarel.ViewModel
             LoadIngredientsCommand = new Command(async () => await ExecuteRecipeIngredientsCommand());
             LoadStepsCommand = new Command(async () => await ExecuteRecipeStepsCommand());
             LoadHideStepsImagesCommand = new Command(async () => await ExecuteHideStepImagesCommand());
-            // image is indexed with ?[0], which throws on an empty list.
-            RecipeImage = item.image?[0]?.url;
+            RecipeImage = item.image?.FirstOrDefault()?.url;
             // Newlines are removed so the single-line patterns can match tags that span lines.
             html = item.content.Replace(@"\\", "").Replace(System.Environment.NewLine, "");
             headings = rgxHeadings.Matches(html);
@@ -339,7 +338,7 @@ namespace fenrarel.ViewModel
                         if (matches1 != null && matches1.Count > 0)
                         {
                             foreach (var li in matches1)
-                                _ingInst.Ingredients.Add(new Instruction { Text = HtmlToPlainText(WebUtility.HtmlDecode(Convert.ToString(li))).Trim() });
+                                _ingInst.Ingredients.Add(new Instruction { Text = HtmlToPlainText(Convert.ToString(li)).Trim() });
                         }
                         // Sections with no li items are dropped.
                         if (_ingInst.Ingredients != null && _ingInst.Ingredients.Count > 0)
@@ -365,7 +364,7 @@ namespace fenrarel.ViewModel
                 if (matches1 != null && matches1.Count > 0)
                 {
                     foreach (var li in matches1)
-                        _I.Ingredients.Add(new Instruction { Text = HtmlToPlainText(System.Net.WebUtility.HtmlDecode(Convert.ToString(li))).Trim() });
+                        _I.Ingredients.Add(new Instruction { Text = HtmlToPlainText(Convert.ToString(li)).Trim() });
                 }
                 if (_I.Ingredients != null && _I.Ingredients.Count > 0)
                     Ingredients.Add(_I);
@@ -494,9 +493,9 @@ namespace fenrarel.ViewModel
                     .Replace("s1700", "s230")
                     .Replace("s1800", "s230")
                     .Replace("s1900", "s230"));
-                // remove matched item from list
-                prpImgSteps.Remove(tmpI);
             }
+            // remove matched item from list, also when it has no src to take
+            prpImgSteps.Remove(tmpI);
         }
 
         /// <summary>
@@ -515,22 +514,21 @@ namespace fenrarel.ViewModel
             prpSteps.Remove(tmpS);
         }
         /// <summary>
-        /// Entities are decoded first, whitespace between tags is collapsed, br becomes a newline
-        /// and then every other tag is removed. Decoding before the tags are removed means an
-        /// encoded "&amp;lt;b&amp;gt;" is also removed as a tag.
+        /// Whitespace between tags is collapsed, br becomes a newline, every other tag is removed
+        /// and then entities are decoded, so an encoded "&amp;lt;" stays text.
         /// </summary>
         private static String HtmlToPlainText(String html)
         {
             var _breaks = new Regex(@"<(br|BR)\s{0,1}\/{0,1}>", RegexOptions.Multiline);
             var _tags = new Regex(@"<[^>]*(>|$)", RegexOptions.Multiline);
-            var _whitespace = new Regex(@"(>|$)(\W|\n|\r)+<", RegexOptions.Multiline);
+            var _whitespace = new Regex(@"(>|$)(\s|\n|\r)+<", RegexOptions.Multiline);
             String newline = System.Environment.NewLine;
 
             String str = html;
-            str = System.Net.WebUtility.HtmlDecode(str);
             str = _whitespace.Replace(str, "><");
             str = _breaks.Replace(str, newline);
             str = _tags.Replace(str, String.Empty);
+            str = System.Net.WebUtility.HtmlDecode(str);
 
             return str;
         }

@@ -78,16 +78,18 @@ namespace fenrarel.ViewModel
             ShowEmptyMsg = false;
             ShowSearchListview = false;
             ShowSearchQuoteText = false;
+            bool failed = false;
             try
             {
-                // An empty keyword skips the request, but the finally block still runs and shows
-                // the empty state.
-                if (searchKeyword.Length > 0)
+                // An empty keyword, or a search whose last page is loaded (no token), skips the
+                // request, but the finally block still runs and shows the empty state.
+                if (searchKeyword.Length > 0 && searchNextPageToken != null)
                 {
                     SearchBlogPosts tmp = await RecentPosts.SearchPosts(searchKeyword.Trim(), searchNextPageToken);
                     
                     searchNextPageToken = tmp.nextPageToken;
-                    foreach (var item in tmp.Items)
+                    // A reply without items (no match) adds nothing.
+                    foreach (var item in tmp.Items ?? new List<items>())
                     {
                         Regex imgAttrRgx = new Regex("<img.*?src=\"(.*?)\"", RegexOptions.IgnoreCase);
                         // Posts with no image list get a thumbnail from the first img src in the
@@ -121,16 +123,17 @@ namespace fenrarel.ViewModel
                                 }
                             };
                         }
-                        // Renaming href disables the links in the shown HTML. Each img gets a
+                        // Renaming href disables the links in the shown HTML. Each img tag gets a
                         // width of 90%.
-                        item.content = item.content.Replace("href", "aaa").Replace("img", "img style='width:90%;'");
+                        item.content = item.content.Replace("href", "aaa").Replace("<img", "<img style='width:90%;'");
                         SearchBlogPostItems.Add(item);
                     }
                 }
             }
             catch (Exception ex)
             {
-
+                failed = true;
+                DependencyService.Get<IToastMessage>().LongAlert("Search failed. Please check your internet connection and try again.");
             }
             finally
             {
@@ -143,7 +146,7 @@ namespace fenrarel.ViewModel
                 ShowSearchQuoteText = true;
                 Title = (SearchBlogPostItems.Count == 0) ? "Search" : SearchKeyword + " Recipes";
                 HasResults = (SearchBlogPostItems.Count == 0) ? false : true;
-                if (!HasResults) {
+                if (!HasResults && !failed) {
                     DependencyService.Get<IToastMessage>().LongAlert("No matching recipe found. Go to about and send us your recipe suggestions thankyou.");
                 }
             }
@@ -168,7 +171,7 @@ namespace fenrarel.ViewModel
             Title = item?.Title.Title;
 
             Item = new Models.items();
-            Item.content = item.Content.HTML.Replace("href", "aaa").Replace("img", "img style='width:90%;'");
+            Item.content = item.Content.HTML.Replace("href", "aaa").Replace("<img", "<img style='width:90%;'");
             Item.title = item.Title.Title;
         }
     }

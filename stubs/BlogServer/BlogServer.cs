@@ -121,9 +121,9 @@ namespace StandInBlog
             {
                 var blogId = segments[3];
                 if (segments.Length == 5)
-                    return Page(host, blogId, query["pageToken"]);
+                    return Page(host, blogId, data.posts, query["pageToken"]);
                 if (segments.Length == 6 && segments[5] == "search")
-                    return Listing(host, blogId, Search(query["q"] ?? ""), null);
+                    return Page(host, blogId, Search(query["q"] ?? "").ToList(), query["pageToken"]);
                 if (segments.Length == 6 && segments[5] == "bypath")
                     return Item(host, blogId, data.posts.FirstOrDefault(p => p.path == query["path"]));
                 if (segments.Length == 6)
@@ -147,11 +147,11 @@ namespace StandInBlog
         /// <summary>
         /// Pages of ten; the token is where the next page starts, and the last page has none.
         /// </summary>
-        JObject Page(string host, string blogId, string pageToken)
+        JObject Page(string host, string blogId, List<Post> posts, string pageToken)
         {
             int.TryParse(pageToken, out var start);
-            var next = start + PageSize < data.posts.Count ? (start + PageSize).ToString() : null;
-            return Listing(host, blogId, data.posts.Skip(start).Take(PageSize), next);
+            var next = start + PageSize < posts.Count ? (start + PageSize).ToString() : null;
+            return Listing(host, blogId, posts.Skip(start).Take(PageSize), next);
         }
 
         JObject Listing(string host, string blogId, IEnumerable<Post> posts, string nextPageToken)
