@@ -119,6 +119,10 @@ namespace fenrarel.Tests
             var tags = Assert.IsType<Tags>(TopOf(landing, 2));
             var rows = Phone.Invoke(() => tags.FindByName<StackLayout>("stackTags"));
             Wait(() => rows.Children.Count == 4);
+            var labels = Phone.Invoke(() => (AllTagPostsViewModel)tags.BindingContext);
+            Phone.Invoke(() => labels.AllLabelsItemsCommand.Execute(null));
+            Wait(() => labels.AllCategoriesLoaded.Count == 2);
+            Assert.Equal(4, Phone.Invoke(() => rows.Children.Count));
 
             var tiles = Phone.Invoke(() => rows.Children.Select(row => All<Label>(row).Select(l => l.Text).ToArray()).ToList());
             Assert.All(tiles, row => Assert.Equal(2, row.Length));
@@ -172,6 +176,24 @@ namespace fenrarel.Tests
             Assert.Equal(1, Phone.Invoke(() => cards.Children.Count));
             Assert.False(Phone.Invoke(() => homeModel.BlogPostItems[0].IsFavourite));
             Assert.Equal(homeModel.BlogPostItems[1].url, Assert.Single(Helper.Helper.MyFavourites).Url);
+
+            var posts = Server.Data.posts;
+            var gone = posts.Single(p => p.title == "Onion Pakoda");
+            var at = posts.IndexOf(gone);
+            posts.Remove(gone);
+            try
+            {
+                var mark = Mark();
+                modals = Phone.ModalStack.Count;
+                Phone.Invoke(() => Tap(cards.Children[0]));
+                WaitPrinted(mark, "toast Could not open this recipe. Please check your internet connection and try again.");
+                Assert.Equal(modals, Phone.ModalStack.Count);
+                Assert.DoesNotContain(PrintedSince(mark), l => l.StartsWith("unhandled"));
+            }
+            finally
+            {
+                posts.Insert(at, gone);
+            }
         }
     }
 }

@@ -102,6 +102,12 @@ namespace fenrarel.Tests
             Assert.Equal("https://photos.recipes.example/s1600/masala-dosa.jpg", Phone.Invoke(() => ((RecipeDetailsPageViewModel)page.BindingContext).RecipeImage));
             Assert.Contains("/blogger/v3/blogs/YOUR_BLOG_ID/posts/bypath?path=/2024/01/masala-dosa.html&key=YOUR_BLOGGER_API_KEY", Server.Requests);
 
+            var mark = Mark();
+            Launch(new FCMDataPayload { url = "/2024/02/soft-idli.html" });
+            Wait(() => Phone.ModalStack.Count == 1);
+            Assert.Equal("Soft Idli", Phone.Invoke(() => Phone.TopPage.Title));
+            Assert.DoesNotContain(PrintedSince(mark), l => l.StartsWith("toast Could not open"));
+
             Launch(new FCMDataPayload { tag = " Rice " });
             Wait(() => Phone.ModalStack.Count == 1);
             var tagPosts = Assert.IsType<TagPosts>(Phone.TopPage);

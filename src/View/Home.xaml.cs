@@ -112,10 +112,9 @@ namespace fenrarel.View
 
         private void ItemsListView_ItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
-            // Triggers a load when the fifth-from-last item appears. With fewer than five items
-            // the index is negative and the indexer throws, so this handler needs at least five
-            // items loaded.
-            if (e.Item == this.postsViewModel.BlogPostItems[this.postsViewModel.BlogPostItems.Count - 5])
+            // Triggers a load when the fifth-from-last item appears, so lists shorter than five
+            // items never page.
+            if (this.postsViewModel.BlogPostItems.Count >= 5 && e.Item == this.postsViewModel.BlogPostItems[this.postsViewModel.BlogPostItems.Count - 5])
             {
                 this.postsViewModel.LoadItemsCommand.Execute(null);
             }

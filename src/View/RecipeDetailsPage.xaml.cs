@@ -4,6 +4,7 @@ using fenrarel.Models;
 using fenrarel.ViewModel;
 using Newtonsoft.Json;
 using System;
+using System.Linq;
 using System.Net.Http;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -166,7 +167,7 @@ namespace fenrarel.View
         /// <summary>
         /// Two calls: the bypath lookup returns the post's selfLink, and a second request to that
         /// link with fetchImages=true returns the post with its images. Any failure, including a
-        /// null payload, is swallowed and yields null.
+        /// null payload, is told in a toast and yields null.
         /// </summary>
         public items GetSingleRecipeDetails(FCMDataPayload payload) //used when clicked notification
         {
@@ -177,7 +178,7 @@ namespace fenrarel.View
                 var singlePageUrl = AppConstants.BloggerApiUrl + "/blogger/v3/blogs/YOUR_BLOG_ID/posts/bypath?path=" + payload.url + "&key=YOUR_BLOGGER_API_KEY";
 
 
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
 
                 var selfLink = httpClient.GetStringAsync(singlePageUrl);
                 // Reading Result blocks the calling thread, here the UI thread from the
@@ -197,10 +198,10 @@ namespace fenrarel.View
                     item = JsonConvert.DeserializeObject<items>(jsonVar.Result);
 
                     // The view model reads images from item.image, so the first fetched image is
-                    // copied there; if images is null the url is null.
+                    // copied there; if images is null or empty the url is null.
                     item.image = new System.Collections.Generic.List<Models.Image>
                         {
-                            new Models.Image { url = item.images?[0].url }
+                            new Models.Image { url = item.images?.FirstOrDefault()?.url }
                         };
                 }
 
@@ -208,7 +209,7 @@ namespace fenrarel.View
             catch (Exception ex)
             {
                 var str = ex.Message;
-
+                DependencyService.Get<IToastMessage>().LongAlert("Could not open this recipe. Please check your internet connection and try again.");
             }
             return item;
         }
@@ -232,11 +233,11 @@ namespace fenrarel.View
 
         /// <summary>
         /// Showing or hiding step images applies to every step at once, following the checkbox
-        /// value.
+        /// value; a page without a post has no steps.
         /// </summary>
         void chkHideImages_CheckedChanged(object sender, CheckedChangedEventArgs e)
         {
-            for (int i = 0; i < viewModel.Steps.Count; i++)
+            for (int i = 0; i < viewModel?.Steps.Count; i++)
             {
                 viewModel.Steps[i].HasImages = e.Value;
             }
@@ -256,10 +257,8 @@ namespace fenrarel.View
 
                 instruction.IsCompleted = !instruction.IsCompleted;
 
-                // The highlight is set only on completion; un-ticking leaves the previous colour
-                // in place.
-                if (instruction.IsCompleted)
-                    instruction.BGColor = "#f6c03e";
+                // The highlight is set on completion and cleared on un-ticking.
+                instruction.BGColor = instruction.IsCompleted ? "#f6c03e" : null;
             }
 
         }

@@ -26,9 +26,8 @@ namespace fenrarel.View
         {
             InitializeComponent();
             BindingContext = viewModel = selectedItemViewModel;
-            // The icon follows the item's own flag here, before isFav is applied below, so a page
-            // opened with only isFav true still shows the empty icon.
-            tblFav.IconImageSource = viewModel.Item.IsFavourite ? "afavorite.png" : "ifavorite.png";
+            // The icon follows the item's own flag or isFav, as the flag does below.
+            tblFav.IconImageSource = viewModel.Item.IsFavourite || isFav ? "afavorite.png" : "ifavorite.png";
             _selfURL = selfLink;
 
             if (selfLink != null)

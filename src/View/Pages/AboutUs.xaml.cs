@@ -79,8 +79,7 @@ namespace fenrarel.View.Pages
         string PageID { get; set; }
 
         /// <summary>
-        /// Returns a fresh empty items object, never null, when the request or parsing fails, so
-        /// callers cannot tell a failure from an empty page.
+        /// Returns null when the request or parsing fails.
         /// </summary>
         public async Task<items> LoadSelectedPost()
         {
@@ -88,8 +87,7 @@ namespace fenrarel.View.Pages
 
             try
             {
-                // A new client is created per call and not disposed.
-                HttpClient client = new HttpClient();
+                using var client = new HttpClient();
 
                 var uri = new Uri(url);
 
@@ -104,6 +102,7 @@ namespace fenrarel.View.Pages
             catch (Exception ex)
             {
                 string str = ex.Message;
+                posts = null;
             }
 
             return posts;

@@ -1,4 +1,5 @@
 using fenrarel.Helper;
+using fenrarel.Interfaces;
 using fenrarel.Models;
 using fenrarel.ViewModel;
 using Newtonsoft.Json;
@@ -112,6 +113,11 @@ namespace fenrarel.View.Pages
                 recognizer.Tapped += async (object s, EventArgs e) =>
                 {
                     var data = await LoadSelectedPost(fav.PostLink);
+                    if (data == null)
+                    {
+                        DependencyService.Get<IToastMessage>().LongAlert("Could not open this recipe. Please check your internet connection and try again.");
+                        return;
+                    }
                     entry selectedEntry = new entry { Content = new content { HTML = data.content }, Title = new title { Title = data.title } };
                     await Navigation.PushAsync(new RecipeDetailsPage(selectedEntry, fav));
                 };
@@ -172,12 +178,15 @@ namespace fenrarel.View.Pages
                         TapGestureRecognizer recognizer = new TapGestureRecognizer();
                         recognizer.NumberOfTapsRequired = 1;
                         // Tapping the picture fetches the post by its PostLink and opens the
-                        // details page modally. If the fetch fails, LoadSelectedPost returns an
-                        // empty items object, so the page opens with whatever content and title
-                        // that empty object holds.
+                        // details page modally. If the fetch fails, a toast says so instead.
                         recognizer.Tapped += async (object s, EventArgs e) =>
                         {
                             var data = await LoadSelectedPost(fav.PostLink);
+                            if (data == null)
+                            {
+                                DependencyService.Get<IToastMessage>().LongAlert("Could not open this recipe. Please check your internet connection and try again.");
+                                return;
+                            }
                             entry selectedEntry = new entry
                             {
                                 Content = new content { HTML = data.content },
@@ -296,21 +305,22 @@ namespace fenrarel.View.Pages
             try
             {
 
-                HttpClient client = new HttpClient();
+                using var client = new HttpClient();
                 var response = await client.GetStringAsync(url + "?key=" + BloggerAPI._blogKey);
                 posts = JsonConvert.DeserializeObject<items>(response);
             }
             catch (Exception ex)
             {
                 var errr = ex.Message;
+                posts = null;
             }
             return posts;
         }
 
         /// <summary>
         /// Requests the post at url with the blog key appended as the only query parameter, so url
-        /// must not already carry a query string. Any network or JSON failure is caught and an
-        /// empty items object is returned instead, so the result is never null.
+        /// must not already carry a query string. Any network or JSON failure is caught and null
+        /// is returned instead.
         /// </summary>
         public async Task<items> LoadSelectedPost(string url)
         {
@@ -318,13 +328,14 @@ namespace fenrarel.View.Pages
             try
             {
 
-                HttpClient client = new HttpClient();
+                using var client = new HttpClient();
                 var response = await client.GetStringAsync(url + "?key=" + BloggerAPI._blogKey);
                 posts = JsonConvert.DeserializeObject<items>(response);
             }
             catch (Exception ex)
             {
                 var errr = ex.Message;
+                posts = null;
             }
             return posts;
         }

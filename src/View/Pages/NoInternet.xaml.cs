@@ -19,8 +19,7 @@ namespace fenrarel.View.Pages
 
             NavigationPage.SetHasNavigationBar(this, false);
             imgNoWifi.Source = AssetsHelper.GetFullyQualifiedImagePath("no_connection.png", "fenrarel.Assets.NoWifi.");
-            // Subscribes to the static plugin event and never unsubscribes, so the handler stays
-            // attached to this page.
+            // Subscribes to the static plugin event until the page is left.
             CrossConnectivity.Current.ConnectivityChanged += Current_ConnectivityChanged;
 
         }
@@ -28,6 +27,7 @@ namespace fenrarel.View.Pages
         {
             if (CrossConnectivity.Current.IsConnected)
             {
+                CrossConnectivity.Current.ConnectivityChanged -= Current_ConnectivityChanged;
                 // Replaces the whole navigation stack with a new start page, so the user cannot go
                 // back here.
                 Application.Current.MainPage = new Landing(null);

@@ -32,7 +32,7 @@ namespace fenrarel.View.Pages
                 // max-results=0 asks for the feed header without entries, which is enough to read
                 // the label list.
                 string url = AppConstants.BlogFeedUrl + "/feeds/posts/summary?alt=json&max-results=0";
-                HttpClient client = new HttpClient();
+                using var client = new HttpClient();
                 var content = await client.GetStringAsync(url);
                 string result = content;
                 // The same JSON is mapped onto AllLabels rather than BlogPosts.
@@ -54,7 +54,7 @@ namespace fenrarel.View.Pages
             {
                 // Fetches at most 100 post summaries in one request.
                 string url = AppConstants.BlogFeedUrl + "/feeds/posts/summary?alt=json&max-results=100";
-                HttpClient client = new HttpClient();
+                using var client = new HttpClient();
                 var content = await client.GetStringAsync(url);
                 string result = content;
                 // A JSON "null" body would make posts null here.

@@ -49,8 +49,7 @@ namespace fenrarel.View.Pages
             {
                 AllTagPostsViewModel.AllLabelsItemsCommand.Execute(null);
             }
-            // Tiles are built on every change to AllCategoriesLoaded, so each change pairs and
-            // appends the tags again to both AllTags and stackTags.
+            // Tiles are rebuilt on every change to AllCategoriesLoaded.
             AllTagPostsViewModel.AllCategoriesLoaded.CollectionChanged += AllCategoriesLoaded_CollectionChanged;
         }
 
@@ -184,8 +183,9 @@ namespace fenrarel.View.Pages
         }
 
         /// <summary>
-        /// Reads the embedded tag-image table, then pairs the labels and builds tiles;
-        /// ResolveTagName depends on bsObj, so the table must be loaded before PairIt runs.
+        /// Reads the embedded tag-image table, then pairs the labels and builds tiles in place of
+        /// the earlier ones; ResolveTagName depends on bsObj, so the table must be loaded before
+        /// PairIt runs.
         /// </summary>
         void LoadTagsData()
         {
@@ -204,6 +204,8 @@ namespace fenrarel.View.Pages
             }
             //Deserializing Tags data
             bsObj = JsonConvert.DeserializeObject<List<TagAssets>>(text);
+            AllTags.Clear();
+            stackTags.Children.Clear();
             PairIt();
             SetupUI();
         }
