@@ -41,6 +41,10 @@ namespace fenrarel.Tests
             AppConstants.BloggerApiUrl = Server.Url;
             AppConstants.BlogFeedUrl = Server.Url;
             BlogPage.DatabaseUrl = Server.Url + "/";
+            // A first request readies the HTTP stack, so that a cold start does not hold the app's
+            // first requests back past Settle.
+            using (var client = new System.Net.Http.HttpClient())
+                client.GetStringAsync(Server.Url + "/Promotions/.json").Wait();
             Phone.Start();
         }
 
