@@ -30,6 +30,14 @@ namespace fenrarel.Tests
 
             Assert.Contains("/blogger/v3/blogs/YOUR_BLOG_ID/posts/?key=YOUR_API_KEY&fetchImages=true&pageToken=10", Server.Requests);
             Assert.Equal(new[] { "Mango Lassi", "Kara Boondi", "Tomato Rice", null, "Dal Tadka" }, Phone.Invoke(() => model.BlogPostItems.Skip(5).Select(p => p.title).ToArray()));
+
+            // That was the last page: the list asks for no more, and a new list starts from the first.
+            Phone.Invoke(() => home.FindByName<CollectionView>("ctrlScroll").SendRemainingItemsThresholdReached());
+            Wait(() => !model.IsAllRecipesLoaded);
+            Assert.Equal(10, Phone.Invoke(() => model.BlogPostItems.Count));
+            var fresh = Phone.Invoke(() => (ViewModel.AllPostsViewModel)new AllPostPage().BindingContext);
+            Wait(() => fresh.BlogPostItems.Count == 5 && !fresh.IsAllRecipesLoaded);
+            Assert.Equal("Masala Dosa ", Phone.Invoke(() => fresh.RecentBlogPosts[0].title));
         }
 
         [Fact]

@@ -24,9 +24,9 @@ namespace fenrarel.Service
                 // is appended.
                 var Url = $"{AppConstants.BloggerApiUrl}/blogger/v3/blogs/YOUR_BLOG_ID/posts/?key=YOUR_API_KEY&fetchImages=true";
                 // The branch is chosen by the shared BloggerAPI token while the appended value is
-                // the parameter, so the two must agree. The shared token must not be null, or
-                // Length throws and the method returns an empty BlogPosts.
-                if (BloggerAPI.nextPageToken.Length > 0)
+                // the parameter, so the two must agree. A null shared token (the last page was
+                // loaded) asks for the first page again.
+                if (BloggerAPI.nextPageToken?.Length > 0)
                 {
                     Url = $"{AppConstants.BloggerApiUrl}/blogger/v3/blogs/YOUR_BLOG_ID/posts/?key=YOUR_API_KEY&fetchImages=true&pageToken=" + nextPageToken;
                 }
@@ -133,7 +133,7 @@ namespace fenrarel.Service
                 var Url = $"{AppConstants.BloggerApiUrl}/blogger/v3/blogs/YOUR_BLOG_ID/posts/?key=YOUR_API_KEY&fetchImages=true";
                 // Uses the same shared token as GetHomepagePosts, so the two loads move through
                 // the same page sequence.
-                if (BloggerAPI.nextPageToken.Length > 0)
+                if (BloggerAPI.nextPageToken?.Length > 0)
                 {
                     Url = $"{AppConstants.BloggerApiUrl}/blogger/v3/blogs/YOUR_BLOG_ID/posts/?key=YOUR_API_KEY&fetchImages=true&pageToken=" + nextPageToken;
                 }

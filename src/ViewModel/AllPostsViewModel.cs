@@ -251,7 +251,8 @@ namespace fenrarel.ViewModel
         /// </summary>
         async Task ExecuteLoadItemsCommand()
         {
-            if (IsAllRecipesLoaded)
+            // A list that has loaded the feed's last page (no token left) asks for nothing more.
+            if (IsAllRecipesLoaded || (BloggerAPI.nextPageToken == null && RecentBlogPosts.Count > 0))
                 return;
 
             IsAllRecipesLoaded = true;
