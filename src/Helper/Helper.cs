@@ -165,7 +165,7 @@ namespace fenrarel.Helper
         /// <summary>
         /// Synchronous twin of LoadFavourite, without the check for a null first element.
         /// </summary>
-        public static void LoadFavourite1()
+        public static void LoadFavouriteSync()
         {
             if (MyFavourites == null)
             {
@@ -354,7 +354,7 @@ namespace fenrarel.Helper
             return isUpdated;
         }
 
-        public static List<TagAssets> bsObj { get; set; }
+        public static List<TagAssets> TagsData { get; set; }
         /// <summary>
         /// Loads tag-to-image mappings from the embedded tagsData.json; throws if the resource is
         /// missing.
@@ -369,18 +369,18 @@ namespace fenrarel.Helper
                 text = reader.ReadToEnd();
             }
 
-            if (bsObj == null)
+            if (TagsData == null)
             {
-                bsObj = new List<TagAssets>();
+                TagsData = new List<TagAssets>();
             }
-            bsObj = JsonConvert.DeserializeObject<List<TagAssets>>(text);
+            TagsData = JsonConvert.DeserializeObject<List<TagAssets>>(text);
         }
         /// <summary>
         /// Builds one CuisineTags per category in input order, loading tag data on first use.
         /// </summary>
         public static List<CuisineTags> SetupTrendingCuisinesImages(List<Category> categories)
         {
-            if (bsObj == null)
+            if (TagsData == null)
             {
                 LoadTagsData();
             }
@@ -405,7 +405,7 @@ namespace fenrarel.Helper
         private static string ResolveTagName(string searchTag)
         {
             var imagePath = "https://drive.google.com/thumbnail?id=DEFAULT_TAG_IMAGE_ID";
-            foreach (var tag in bsObj)
+            foreach (var tag in TagsData)
             {
                 // An empty prefix matches every label, so a stray comma makes that entry catch
                 // all.

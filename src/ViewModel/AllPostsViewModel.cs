@@ -171,9 +171,9 @@ namespace fenrarel.ViewModel
         /// </summary>
         async Task ExecuteViewPromotionPostDetialCommand(object ent)
         {
-            var TransformedPosts = ent as entry;
-            if (TransformedPosts != null)
-                await Navigation.PushModalAsync(new RecipeDetailsPage(TransformedPosts, null));
+            var post = ent as entry;
+            if (post != null)
+                await Navigation.PushModalAsync(new RecipeDetailsPage(post, null));
         }
 
         async Task ExecuteUpdateFavouriteCommand(object obj)

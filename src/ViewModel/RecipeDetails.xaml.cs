@@ -205,7 +205,7 @@ namespace fenrarel.ViewModel
             }
             // Receives the message sent by ExecuteHideStepImagesCommand and clears HasImages on
             // every step.
-            MessagingCenter.Instance.Subscribe<string>(this, "OnHideImages2", (iii) =>
+            MessagingCenter.Instance.Subscribe<string>(this, "OnHideImages2", (message) =>
               {
                   for (int i = 0; i < Steps.Count; i++)
                       Steps[i].HasImages = false;
@@ -247,7 +247,7 @@ namespace fenrarel.ViewModel
                 ShowAssisted = false;
                 HTMLContent = item.Content.HTML;
             }
-            MessagingCenter.Instance.Subscribe<string>(this, "OnHideImages2", (iii) =>
+            MessagingCenter.Instance.Subscribe<string>(this, "OnHideImages2", (message) =>
             {
                 for (int i = 0; i < Steps.Count; i++)
                     Steps[i].HasImages = false;
@@ -312,8 +312,8 @@ namespace fenrarel.ViewModel
                     {
                         if(Ingredients == null)
                             Ingredients = new ObservableCollection<RecipeIngredients>();
-                        string _rgxt_;
-                        RecipeIngredients _ingInst;
+                        string sectionHtml;
+                        RecipeIngredients section;
                         Match m;
                         MatchCollection matches1;
                         // A section runs from its h4 to the next h4. The last section runs to the
@@ -322,27 +322,27 @@ namespace fenrarel.ViewModel
                         {
                             int nextIndex = tmpHeadings[i + 1].Index;
                             int currentIndex = tmpHeadings[i].Index;
-                            _rgxt_ = tmpTxt.Substring(currentIndex, nextIndex - currentIndex);
+                            sectionHtml = tmpTxt.Substring(currentIndex, nextIndex - currentIndex);
                         }
                         else
-                            _rgxt_ = tmpTxt.Substring(tmpHeadings[i].Index);
+                            sectionHtml = tmpTxt.Substring(tmpHeadings[i].Index);
 
-                        _ingInst = new RecipeIngredients();
-                        m = rgxIngReadSubHeadings.Match(_rgxt_);
+                        section = new RecipeIngredients();
+                        m = rgxIngReadSubHeadings.Match(sectionHtml);
                         if (m != null && m.Value.Length > 0)
-                            _ingInst.SectionName = HtmlToPlainText(m.Value);
+                            section.SectionName = HtmlToPlainText(m.Value);
                         else
-                            _ingInst.SectionName = $"Ingredient set {Ingredients.Count + 1}";
-                        _ingInst.Ingredients = new List<Instruction>();
-                        matches1 = rgxLi.Matches(Convert.ToString(_rgxt_));
+                            section.SectionName = $"Ingredient set {Ingredients.Count + 1}";
+                        section.Ingredients = new List<Instruction>();
+                        matches1 = rgxLi.Matches(Convert.ToString(sectionHtml));
                         if (matches1 != null && matches1.Count > 0)
                         {
                             foreach (var li in matches1)
-                                _ingInst.Ingredients.Add(new Instruction { Text = HtmlToPlainText(Convert.ToString(li)).Trim() });
+                                section.Ingredients.Add(new Instruction { Text = HtmlToPlainText(Convert.ToString(li)).Trim() });
                         }
                         // Sections with no li items are dropped.
-                        if (_ingInst.Ingredients != null && _ingInst.Ingredients.Count > 0)
-                            Ingredients.Add(_ingInst);
+                        if (section.Ingredients != null && section.Ingredients.Count > 0)
+                            Ingredients.Add(section);
                     }
                     catch (Exception ex)
                     { 
@@ -357,17 +357,17 @@ namespace fenrarel.ViewModel
             {
                 if (Ingredients == null)
                     Ingredients = new ObservableCollection<RecipeIngredients>();
-                RecipeIngredients _I = new RecipeIngredients();
-                _I.SectionName = "Ingredients";
-                _I.Ingredients = new List<Instruction>();
+                RecipeIngredients section = new RecipeIngredients();
+                section.SectionName = "Ingredients";
+                section.Ingredients = new List<Instruction>();
                 MatchCollection matches1 = rgxLi.Matches(Convert.ToString(tmpTxt));
                 if (matches1 != null && matches1.Count > 0)
                 {
                     foreach (var li in matches1)
-                        _I.Ingredients.Add(new Instruction { Text = HtmlToPlainText(Convert.ToString(li)).Trim() });
+                        section.Ingredients.Add(new Instruction { Text = HtmlToPlainText(Convert.ToString(li)).Trim() });
                 }
-                if (_I.Ingredients != null && _I.Ingredients.Count > 0)
-                    Ingredients.Add(_I);
+                if (section.Ingredients != null && section.Ingredients.Count > 0)
+                    Ingredients.Add(section);
             }
             IsIngCompleted = true;
             AnalyzeSteps();

@@ -64,7 +64,7 @@ namespace fenrarel.ViewModel
             SearchItemsCommand = new Command(async () => await ExecuteSearchLoadItemsCommand());
             SearchKeyword = "";
             // The "SearchMore" message loads the next page with the stored token.
-            MessagingCenter.Instance.Subscribe<string>(this, "SearchMore", (iii)=> {
+            MessagingCenter.Instance.Subscribe<string>(this, "SearchMore", (message)=> {
                 SearchItemsCommand.Execute(null);
             });
         }

@@ -27,7 +27,7 @@ namespace fenrarel.View.Pages
             // subscriber.
             MessagingCenter.Instance.Subscribe<string>(this,
                   "FavouritesLoaded",
-                  (iii) =>
+                  (message) =>
                   {
                       LoadFavourites();
                   });
@@ -340,7 +340,7 @@ namespace fenrarel.View.Pages
             return posts;
         }
 
-        private void na(string iii)
+        private void OnFavouritesLoaded(string message)
         {
             LoadFavourites();
         }

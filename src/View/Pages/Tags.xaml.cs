@@ -31,7 +31,7 @@ namespace fenrarel.View.Pages
         /// Tag-to-image table read from the embedded tagsData.json; each Tag may list several
         /// comma-separated prefixes.
         /// </summary>
-        public List<TagAssets> bsObj;
+        public List<TagAssets> TagsData;
 
         private static Random rng = new Random();
 
@@ -132,7 +132,7 @@ namespace fenrarel.View.Pages
         string ResolveTagName(string searchTag)
         {
             var assets = "default2.png";
-            foreach (var item in bsObj)
+            foreach (var item in TagsData)
             {
                 var ResultingAsset = (from o in item.Tag.Split(',').ToList()
                                       where searchTag.Trim().ToLower().StartsWith(o.Trim().ToLower())
@@ -184,7 +184,7 @@ namespace fenrarel.View.Pages
 
         /// <summary>
         /// Reads the embedded tag-image table, then pairs the labels and builds tiles in place of
-        /// the earlier ones; ResolveTagName depends on bsObj, so the table must be loaded before
+        /// the earlier ones; ResolveTagName depends on TagsData, so the table must be loaded before
         /// PairIt runs.
         /// </summary>
         void LoadTagsData()
@@ -198,12 +198,12 @@ namespace fenrarel.View.Pages
             {
                 text = reader.ReadToEnd();
             }
-            if (bsObj == null)
+            if (TagsData == null)
             {
-                bsObj = new List<TagAssets>();
+                TagsData = new List<TagAssets>();
             }
             //Deserializing Tags data
-            bsObj = JsonConvert.DeserializeObject<List<TagAssets>>(text);
+            TagsData = JsonConvert.DeserializeObject<List<TagAssets>>(text);
             AllTags.Clear();
             stackTags.Children.Clear();
             PairIt();
