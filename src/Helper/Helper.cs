@@ -262,7 +262,6 @@ namespace fenrarel.Helper
         {
             string fileName = "myfavourites.json";
 
-            string specialFilePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
             string appFile = System.IO.Path.Combine(specialFilePath, fileName);
             try
             {

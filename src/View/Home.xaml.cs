@@ -152,8 +152,8 @@ namespace fenrarel.View
 
         private async void OnCuisineViewMoreButton_Clicked(object sender, EventArgs e)
         {
-            fenrarel.Models.SwitchTab switchTab = new Models.SwitchTab() { TabIndex = 2 };
-            // Asks the tab host to switch to the tab at index 2 through the "ChangeSwitchTab"
+            fenrarel.Models.SwitchTab switchTab = new Models.SwitchTab() { TabIndex = (int)Tools.TabName.TagTab };
+            // Asks the tab host to switch to the Tags tab through the "ChangeSwitchTab"
             // message.
             MessagingCenter.Send<Models.SwitchTab>(switchTab, "ChangeSwitchTab");
         }
