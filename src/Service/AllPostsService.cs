@@ -34,8 +34,7 @@ namespace fenrarel.Service
                 //Http Client declaration
                 using var client = new HttpClient();
                 //Http Response
-                var response = await client.GetStringAsync(Url);
-                var json = response;
+                var json = await client.GetStringAsync(Url);
 
                 //Deserializing the JSON string
                 posts = JsonConvert.DeserializeObject<BlogPosts>(json);
@@ -68,9 +67,7 @@ namespace fenrarel.Service
             //Http Client declaration
             using var client = new HttpClient();
             //Http Response
-            var response = await client.GetStringAsync(Url);
-            
-            var json = response;
+            var json = await client.GetStringAsync(Url);
             var posts = JsonConvert.DeserializeObject<SearchBlogPosts>(json);
             // This only changes the local parameter, so callers must read nextPageToken from the
             // returned object.
@@ -91,12 +88,10 @@ namespace fenrarel.Service
                 //Http Client declaration
                 using var client = new HttpClient();
                 //Http Response
-                var response = await client.GetStringAsync(Url);
-                var json = response;
+                var json = await client.GetStringAsync(Url);
 
 
-                var posts1 = JsonConvert.DeserializeObject<AllLabels>(json);
-                posts.AllLabels = posts1;
+                posts.AllLabels = JsonConvert.DeserializeObject<AllLabels>(json);
             }
             catch (Exception ex)
             {
@@ -116,8 +111,7 @@ namespace fenrarel.Service
             //Http Client declaration
             using var client = new HttpClient();
             //Http Response
-            var response = await client.GetStringAsync(Url);
-            var json = response;
+            var json = await client.GetStringAsync(Url);
             // Unlike the paged loads, failures here reach the caller as exceptions.
             var posts = JsonConvert.DeserializeObject<BlogPosts>(json);
             return await Task.FromResult(posts);
@@ -141,8 +135,7 @@ namespace fenrarel.Service
                 //Http Client declaration
                 using var client = new HttpClient();
                 //Http Response
-                var response = await client.GetStringAsync(Url);
-                var json = response;
+                var json = await client.GetStringAsync(Url);
 
                 //Deserializing the JSON string
                 posts = JsonConvert.DeserializeObject<BlogPosts>(json);
@@ -164,9 +157,7 @@ namespace fenrarel.Service
             //Http Client declaration
             using var client = new HttpClient();
             //Http Response
-            var response = await client.GetStringAsync(Url);
-           
-            var json = response;
+            var json = await client.GetStringAsync(Url);
             var posts = JsonConvert.DeserializeObject<BlogPosts>(json);
             // Exceptions from the request or parsing reach the caller.
             return await Task.FromResult(posts);

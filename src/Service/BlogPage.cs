@@ -33,12 +33,10 @@ namespace fenrarel.Service
                 var Firebase = new FirebaseClient(DatabaseUrl, options);
                 // The built URL points at the Promotions node's JSON, which is read as a single
                 // Promotions object.
-                var url = await Firebase.Child(ResourceName).BuildUrlAsync();
-                var Url = url;
+                var Url = await Firebase.Child(ResourceName).BuildUrlAsync();
                 using var client = new HttpClient();
                 //Http Response
-                var response = await client.GetStringAsync(Url);
-                var json = response;
+                var json = await client.GetStringAsync(Url);
                 prm = JsonConvert.DeserializeObject<Promotions>(json);
             }
             catch (Exception ex)

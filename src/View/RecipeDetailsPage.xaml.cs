@@ -99,7 +99,7 @@ namespace fenrarel.View
             {
                 ShareTextRequest = new ShareTextRequest
                 {
-                    Uri = Convert.ToString(_selfURL),
+                    Uri = _selfURL,
                     Title = "Share '" + title + "'",
 
                     Text = "With ❣ from brinera App 👇🏻"
@@ -135,7 +135,7 @@ namespace fenrarel.View
             {
                 ShareTextRequest = new ShareTextRequest
                 {
-                    Uri = Convert.ToString(_selfURL),
+                    Uri = _selfURL,
                     Title = "Share '" + title + "'",
 
                     Text = "With ❣ from brinera App 👇🏻"
@@ -183,16 +183,12 @@ namespace fenrarel.View
                 var selfLink = httpClient.GetStringAsync(singlePageUrl);
                 // Reading Result blocks the calling thread, here the UI thread from the
                 // constructor, until both requests finish.
-                string finalString = selfLink.Result;
-
-
                 SelfLink tags = JsonConvert.DeserializeObject<SelfLink>(selfLink.Result);
 
                 string perStepItemUrl = (tags.selfLink + "?key=YOUR_BLOGGER_API_KEY&fetchImages=true");
 
                 var jsonVar = httpClient.GetStringAsync(perStepItemUrl);
 
-                var blogPostString = jsonVar.Result;
                 if (jsonVar.Result.Length > 0)
                 {
                     item = JsonConvert.DeserializeObject<items>(jsonVar.Result);

@@ -34,7 +34,7 @@ namespace fenrarel.View
             {
                 ShareTextRequest = new ShareTextRequest
                 {
-                    Uri = Convert.ToString(selfLink),
+                    Uri = selfLink,
                     Title = "Share '" + viewModel.Title + "'",
                     Text = "With ❣ from brinera App 👇🏻"
                 };
@@ -74,7 +74,7 @@ namespace fenrarel.View
             {
                 ShareTextRequest = new ShareTextRequest
                 {
-                    Uri = Convert.ToString(selfLink),
+                    Uri = selfLink,
                     Title = "Share '" + entry.Title.Title + "'",
                     Text = "With ❣ from brinera App 👇🏻"
                 };

@@ -172,7 +172,7 @@ namespace fenrarel.ViewModel
         /// </summary>
         public RecipeDetailsPageViewModel(items item)
         {
-            CurrentItem = item as items;
+            CurrentItem = item;
             Title = item?.title;
             if (Title != null && Title.Contains("|"))
             {
@@ -220,7 +220,7 @@ namespace fenrarel.ViewModel
         public RecipeDetailsPageViewModel(entry item)
         {
             IsEntry = true;
-            CurrentEntry = item as entry;
+            CurrentEntry = item;
             Title = item?.Title?.Title;
             if (Title != null && Title.Contains("|"))
             {
@@ -334,7 +334,7 @@ namespace fenrarel.ViewModel
                         else
                             section.SectionName = $"Ingredient set {Ingredients.Count + 1}";
                         section.Ingredients = new List<Instruction>();
-                        matches1 = rgxLi.Matches(Convert.ToString(sectionHtml));
+                        matches1 = rgxLi.Matches(sectionHtml);
                         if (matches1 != null && matches1.Count > 0)
                         {
                             foreach (var li in matches1)
@@ -360,7 +360,7 @@ namespace fenrarel.ViewModel
                 RecipeIngredients section = new RecipeIngredients();
                 section.SectionName = "Ingredients";
                 section.Ingredients = new List<Instruction>();
-                MatchCollection matches1 = rgxLi.Matches(Convert.ToString(tmpTxt));
+                MatchCollection matches1 = rgxLi.Matches(tmpTxt);
                 if (matches1 != null && matches1.Count > 0)
                 {
                     foreach (var li in matches1)
@@ -507,7 +507,7 @@ namespace fenrarel.ViewModel
             MatchCollection stepTxt = rgxLi.Matches(tmpS.Value);
             foreach (Match txt in stepTxt)
             {
-                if (HtmlToPlainText(Convert.ToString(txt.Value)).Length > 0)
+                if (HtmlToPlainText(txt.Value).Length > 0)
                     stp.Add(new Instruction { Text=HtmlToPlainText(txt.Value)});
             }
             // remove matched item from list

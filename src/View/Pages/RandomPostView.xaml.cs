@@ -33,11 +33,9 @@ namespace fenrarel.View.Pages
                 // the label list.
                 string url = AppConstants.BlogFeedUrl + "/feeds/posts/summary?alt=json&max-results=0";
                 using var client = new HttpClient();
-                var content = await client.GetStringAsync(url);
-                string result = content;
+                string result = await client.GetStringAsync(url);
                 // The same JSON is mapped onto AllLabels rather than BlogPosts.
-                var values = JsonConvert.DeserializeObject<AllLabels>(result);
-                posts.AllLabels = values;
+                posts.AllLabels = JsonConvert.DeserializeObject<AllLabels>(result);
 
             }
             catch (Exception ex)
@@ -55,8 +53,7 @@ namespace fenrarel.View.Pages
                 // Fetches at most 100 post summaries in one request.
                 string url = AppConstants.BlogFeedUrl + "/feeds/posts/summary?alt=json&max-results=100";
                 using var client = new HttpClient();
-                var content = await client.GetStringAsync(url);
-                string result = content;
+                string result = await client.GetStringAsync(url);
                 // A JSON "null" body would make posts null here.
                 posts = JsonConvert.DeserializeObject<BlogPosts>(result);
             }
@@ -74,8 +71,7 @@ namespace fenrarel.View.Pages
         private async void Button_Clicked_1(object sender, EventArgs e)
         {
             // The fetched posts are discarded; nothing in this view shows them.
-            Task t = LoadRandomPostAsync();
-            await t;
+            await LoadRandomPostAsync();
         }
     }
 }
